@@ -1,0 +1,64 @@
+using Firebase.Xamarin.Database;
+using Firebase.Xamarin.Database.Query;
+using System.Collections.Generic;
+using System.IO;
+
+namespace ReadWriteCsv
+{
+    public class ReaderClass
+    {
+        public static async void DataBaseSave(object input)
+        {
+            FirebaseClient firebase = new FirebaseClient("https://pricing-db.example/");
+
+            // Add data to the database
+            await firebase
+              .Child("/priceList/")
+              .PutAsync(input);
+
+            System.Console.WriteLine(input?.ToString() + "saved to firebase");
+        }
+
+        public static string ReadFile(Android.App.Activity activity, string filename)
+        {
+            string s;
+            using (StreamReader reader = new StreamReader(activity.Assets.Open(filename)))
+            {
+                s = reader.ReadToEnd();
+            }
+            return s;
+        }
+
+        public static void ReadTest(Android.App.Activity activity, string filename)
+        {
+            var elems = new List<Shutters.Element>();
+            using (Stream stream = GenerateStreamFromString(ReadFile(activity, filename)))
+            using (CsvFileReader reader = new CsvFileReader(stream))
+            {
+                CsvRow row = new CsvRow();
+                while (reader.ReadRow(row))
+                {
+                    var elem = new Shutters.Element();
+                    elem.id = row[0];
+                    elem.name = row[1];
+                    if (row.Count > 2)
+                    {
+                        elem.price= float.Parse(row[2], Shutters.Persistance.ci);
+                    }
+                    elems.Add(elem);
+                }
+            }
+            DataBaseSave(elems);
+        }
+
+        public static Stream GenerateStreamFromString(string s)
+        {
+            MemoryStream stream = new MemoryStream();
+            StreamWriter writer = new StreamWriter(stream);
+            writer.Write(s);
+            writer.Flush();
+            stream.Position = 0;
+            return stream;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.V7.App;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Shutters
+{
+    [Activity( Label  = "ElementsListActivity", ScreenOrientation = ScreenOrientation.Landscape,HardwareAccelerated  = true)]
+    public class ElementsListActivity : AppCompatActivity
+    {
+        ListView elementsListView;
+        View header;
+        ElementAdapter elementsAdapter;
+        public static List<UnitElement> elements;
+        Shutter shutter;
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.elementsList);
+            elementsListView = FindViewById<ListView>(Resource.Id.elementsListView);
+            shutter = EditorActivity.shutter;
+
+            if (shutter != null)
+            {
+                elements = new List<UnitElement>();
+                List<UnitElement> lst = shutter.elements;
+
+                foreach (var el in lst)
+                {
+                    if (el.amountFloat > 0 && el.NeedCut)
+                        elements.Add(el);
+                }
+                UnitElement el1 = new UnitElement();        //добавляем работы
+                el1.description = "РАБОТА";
+                el1.sumPrice = shutter.work;
+                elements.Add(el1);
+
+                foreach (var el in lst)
+                {
+                    if (el.amountFloat > 0 && !el.NeedCut)
+                        elements.Add(el);
+                }
+
+                UnitElement el2 = new UnitElement();        //добавляем итог
+                el2.description = "ИТОГО";
+                el2.sumPrice = shutter.Price;
+                elements.Add(el2);
+
+                header = LayoutInflater.Inflate(Resource.Layout.Item_element_list_header, null);
+                elementsListView.AddHeaderView(header);
+
+                elementsAdapter = new ElementAdapter(this, elements);   // создаем адаптер, который кладет каждый элемент списка в представление строки
+
+                elementsListView.Adapter = elementsAdapter;           // применяем адаптер к нашему лист бокс
+                elementsListView.Invalidate();
+            }
+        }
+    }
+}
