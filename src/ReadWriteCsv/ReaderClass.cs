@@ -9,7 +9,7 @@ namespace ReadWriteCsv
     {
         public static async void DataBaseSave(object input)
         {
-            FirebaseClient firebase = new FirebaseClient("https://pricing-db.example/");
+            FirebaseClient firebase = new FirebaseClient(Android.App.Application.Context.GetString(Shutters.Resource.String.priceListDatabaseUrl));
 
             // Add data to the database
             await firebase

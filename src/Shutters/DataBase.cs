@@ -39,11 +39,11 @@ namespace Shutters
                     oldDate = priceBaseFromFB.LastUpdate;               //запоминаем дату текущего файла
             }
 
-            var firebase = new FirebaseClient("https://shutters-prices.example/");
+            var firebase = new FirebaseClient(activity.GetString(Resource.String.databaseUrl));
             string dateJson = "";
             try
             {
-                dateJson = await GetJsonStringFromUrl("https://shutters-prices.example/updateData/lastUpdateDate/.json").TimeoutAfter(TimeSpan.FromSeconds(timeOut));
+                dateJson = await GetJsonStringFromUrl(activity.GetString(Resource.String.databaseUrl) + "updateData/lastUpdateDate/.json").TimeoutAfter(TimeSpan.FromSeconds(timeOut));
             }
             catch (Exception e)
             {
@@ -63,7 +63,7 @@ namespace Shutters
                 if (ParseDate(dateJson, out DateTime newDate) && newDate > oldDate)         //если получилась дата из базы данных и она больше даты файла
                 {
                     Console.WriteLine("newDate>oldDate");
-                    string jsonFromDB = await GetJsonStringFromUrl("https://shutters-prices.example/.json").TimeoutAfter(TimeSpan.FromSeconds(timeOut));
+                    string jsonFromDB = await GetJsonStringFromUrl(activity.GetString(Resource.String.databaseUrl) + ".json").TimeoutAfter(TimeSpan.FromSeconds(timeOut));
                     PriceBaseClass priceFromDB = PriceBaseClass.ParseBase(jsonFromDB);                      //если получился прайс - обновляем файл
                     if (priceFromDB != null)
                     {
