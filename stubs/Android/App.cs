@@ -179,7 +179,7 @@ namespace Android.Net
 
 namespace Android.Preferences
 {
-    /// <summary>Preferences kept in a file in the Personal folder, as the app keeps its own files.</summary>
+    /// <summary>Preferences kept in a file in the Personal folder (a key and its value a line), as the app keeps its own files.</summary>
     public static class PreferenceManager
     {
         public static Android.Content.ISharedPreferences GetDefaultSharedPreferences(Android.Content.Context context) { return new Prefs(); }
@@ -187,25 +187,26 @@ namespace Android.Preferences
         class Prefs : Android.Content.ISharedPreferences, Android.Content.ISharedPreferencesEditor
         {
             static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "shared_prefs");
-            readonly Dictionary<string, string> values = new Dictionary<string, string>();
+            readonly Dictionary<string, string> edits = new Dictionary<string, string>();
 
-            public Prefs()
+            static Dictionary<string, string> Load()
             {
+                var values = new Dictionary<string, string>();
                 if (File.Exists(FilePath))
                     foreach (var line in File.ReadAllLines(FilePath).Where(l => l.Contains('\t')))
-                        values[line.Split('\t')[0]] = Unescape(line.Substring(line.IndexOf('\t') + 1));
+                        values[line.Split('\t')[0]] = line.Substring(line.IndexOf('\t') + 1);
+                return values;
             }
-            static string Unescape(string s) { return s.Replace("\\n", "\n").Replace("\\\\", "\\"); }
-            public string GetString(string key, string defValue) { return values.TryGetValue(key, out var v) ? v : defValue; }
-            public float GetFloat(string key, float defValue) { return values.TryGetValue(key, out var v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defValue; }
-            public Android.Content.ISharedPreferencesEditor Edit() { return this; }
-            public Android.Content.ISharedPreferencesEditor PutString(string key, string value) { values[key] = value; return this; }
-            public Android.Content.ISharedPreferencesEditor PutFloat(string key, float value) { values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); return this; }
+            public string GetString(string key, string defValue) { return Load().TryGetValue(key, out var v) ? v : defValue; }
+            public float GetFloat(string key, float defValue) { return Load().TryGetValue(key, out var v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defValue; }
+            public Android.Content.ISharedPreferencesEditor Edit() { return new Prefs(); }
+            public Android.Content.ISharedPreferencesEditor PutString(string key, string value) { edits[key] = value; return this; }
+            public Android.Content.ISharedPreferencesEditor PutFloat(string key, float value) { edits[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); return this; }
             public void Apply()
             {
-                var stored = new Prefs();
-                foreach (var pair in values) stored.values[pair.Key] = pair.Value;
-                File.WriteAllLines(FilePath, stored.values.Select(p => p.Key + "\t" + p.Value.Replace("\\", "\\\\").Replace("\n", "\\n")));
+                var values = Load();
+                foreach (var pair in edits) values[pair.Key] = pair.Value;
+                File.WriteAllLines(FilePath, values.Select(p => p.Key + "\t" + p.Value));
             }
         }
     }

@@ -33,16 +33,18 @@ namespace Android.App
         public static (string To, string Subject, string Body)? Mail { get; set; }
         public static Activity Current => stack.LastOrDefault();
 
-        /// <summary>Starts the app with the given activity on this thread, which becomes its main thread.</summary>
-        public static void Launch(Type activity)
+        /// <summary>Starts the app with the given activity on this thread, which becomes its main thread;
+        /// unless told not to wait, it returns once the main thread is idle.</summary>
+        public static void Launch(Type activity, bool wait = true)
         {
             if (app == null) LoadResources(activity.Assembly);
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             loop = new Loop();
             SynchronizationContext.SetSynchronizationContext(loop);
             stack.Clear(); Toasts.Clear(); Dialog = null; OpenMenu = null; Mail = null;
             ApplicationContext = new Application();
             StartActivity(new Intent(ApplicationContext, activity));
-            Pump();
+            Pump(wait ? null : () => Current != null);
         }
 
         static void LoadResources(Assembly assembly)

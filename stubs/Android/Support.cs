@@ -46,9 +46,13 @@ namespace Android.Support.V4.Widget
         {
             if (drawer == null || open.Contains(drawer) == isOpen) return;
             if (isOpen) open.Add(drawer); else open.Remove(drawer);
-            DrawerStateChanged?.Invoke(this, new DrawerStateChangedEventArgs(0));
-            foreach (var l in listeners)
-                if (isOpen) l.OnDrawerOpened(drawer); else l.OnDrawerClosed(drawer);
+            // as on a device, the listeners hear of it once the drawer has moved, after the current callback
+            System.Threading.SynchronizationContext.Current.Post(_ =>
+            {
+                DrawerStateChanged?.Invoke(this, new DrawerStateChangedEventArgs(0));
+                foreach (var l in listeners)
+                    if (isOpen) l.OnDrawerOpened(drawer); else l.OnDrawerClosed(drawer);
+            }, null);
         }
 
         public interface IDrawerListener

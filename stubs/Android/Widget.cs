@@ -12,7 +12,7 @@ namespace Android.Widget
 {
     public class TextView : View
     {
-        string text;
+        string text = "";
         public TextView(Context context) : base(context) { }
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { text = Attr("text") ?? ""; Hint = Attr("hint"); }
         public string Hint { get; set; }
@@ -213,7 +213,7 @@ namespace Android.Widget
 
     public class Toast
     {
-        string text;
+        string text = "";
         public static Toast MakeText(Context context, string text, ToastLength duration) { return new Toast { text = text }; }
         public void Show() { Host.Toasts.Add(text); }
     }

@@ -19,7 +19,8 @@ namespace Device
             var launcher = typeof(Shutters.MainActivity).Assembly.GetTypes()
                 .First(t => t.GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().Any(a => a.MainLauncher));
             screen.WriteLine(Help);
-            Run(() => Host.Launch(launcher));
+            Run(() => Host.Launch(launcher, false));
+            Run(() => Host.Pump());
             string line;
             while (Host.Current != null && (line = Console.In.ReadLine()) != null && line.Trim() != "quit")
                 if (line.Trim() != "")
