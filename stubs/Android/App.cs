@@ -58,7 +58,6 @@ namespace Android.App
     {
         public Dialog(Android.Content.Context context) { }
         public void Show() { Host.Dialog = this; }
-        public void Dismiss() { if (Host.Dialog == this) Host.Dialog = null; }
     }
 }
 
@@ -125,7 +124,7 @@ namespace Android.Content.Res
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Landscape = 0, Portrait = 1 }
 }
 
 namespace Android.OS

@@ -11,9 +11,9 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { Left = 3, Right = 5, Start = 8388611, End = 8388613 }
+    public enum GravityFlags { Start = 8388611, End = 8388613 }
 
-    public enum MotionEventActions { Down = 0, Up = 1 }
+    public enum MotionEventActions { Up = 1 }
 
     public class MotionEvent
     {
@@ -60,7 +60,6 @@ namespace Android.Views
     public class ViewGroup : View
     {
         internal readonly List<View> children = new List<View>();
-        public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
         internal override IEnumerable<View> Children => children;
         public void AddView(View child) { children.Add(child); child.Parent = this; }
@@ -129,7 +128,7 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-    public enum ImeAction { None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
+    public enum ImeAction { Done = 6 }
 
     public class InputMethodManager
     {
