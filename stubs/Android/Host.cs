@@ -61,7 +61,8 @@ namespace Android.App
                     Strings[e.Attribute("name").Value] = Regex.Replace(e.Value.Trim('"'), @"\\(.)", m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value);
         }
 
-        public static int IdOf(string name) { return ids[name]; }
+        /// <summary>The id of a name, or of a reference such as @+id/name.</summary>
+        public static int IdOf(string name) { return ids[name.Substring(name.IndexOf('/') + 1)]; }
         internal static string NameOf(string kind, int id) { return names[(kind, id)]; }
         internal static string Value(string raw) { return raw != null && raw.StartsWith("@string/") ? Strings[raw.Substring(8)] : raw; }
         internal static XElement Load(string kind, int id) { return XElement.Load(Path.Combine(AppContext.BaseDirectory, "Resources", kind.ToLowerInvariant(), NameOf(kind, id) + ".xml")); }
@@ -132,10 +133,12 @@ namespace Android.App
         {
             var view = Current?.FindViewById<T>(id) ?? throw new InvalidOperationException("no view " + NameOf("Id", id) + " on the screen");
             for (View v = view; v != null; v = v.Parent)
-                if (v.Visibility != ViewStates.Visible || (v.Parent is DrawerLayout d && d.IsDrawer(v) && !d.IsDrawerOpen(v)))
-                    throw new InvalidOperationException(NameOf("Id", id) + " is not shown");
+                if (Hidden(v)) throw new InvalidOperationException(NameOf("Id", id) + " is not shown");
             return view;
         }
+
+        /// <summary>Not drawn: not visible itself, or a drawer that is closed (its parents aside).</summary>
+        static bool Hidden(View v) { return v.Visibility != ViewStates.Visible || (v.Parent is DrawerLayout d && d.IsDrawer(v) && !d.IsDrawerOpen(v)); }
 
         static void Act(Action action) { loop.Post(_ => action(), null); Pump(); }
 
@@ -212,7 +215,7 @@ namespace Android.App
 
         static void Describe(View v, StringBuilder s)
         {
-            if (v.Visibility != ViewStates.Visible || (v.Parent is DrawerLayout d && d.IsDrawer(v) && !d.IsDrawerOpen(v))) return;
+            if (Hidden(v)) return;
             string name = v.Id == -1 ? null : NameOf("Id", v.Id);
             if (name != null)
             {
@@ -223,9 +226,9 @@ namespace Android.App
                 else if (v is ListView || v.click != null) s.AppendLine(name + ":");
             }
             if (v is ListView list)
-                foreach (var (row, id) in list.rows)
-                    if (id == -1) Describe(row, s);
-                    else s.AppendLine("  " + list.rows.FindIndex(r => r.view == row) + ") " + string.Join(" | ", Texts(row)));
+                for (int i = 0; i < list.rows.Count; i++)
+                    if (list.rows[i].id == -1) Describe(list.rows[i].view, s);
+                    else s.AppendLine("  " + i + ") " + string.Join(" | ", Texts(list.rows[i].view)));
             else if (!(v is Spinner))
                 foreach (var child in v.Children) Describe(child, s);
         }

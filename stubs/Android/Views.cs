@@ -30,7 +30,7 @@ namespace Android.Views
         {
             this.attrs = attrs;
             var id = Attr("id");
-            if (id != null) Id = Host.IdOf(id.Substring(id.IndexOf('/') + 1));
+            if (id != null) Id = Host.IdOf(id);
             ContentDescription = Attr("contentDescription");
             Visibility = Attr("visibility") == "gone" ? ViewStates.Gone : Attr("visibility") == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
         }
@@ -82,10 +82,7 @@ namespace Android.Views
         public void Inflate(int menuRes, IMenu menu)
         {
             foreach (var item in Host.Load("Menu", menuRes).Descendants("item"))
-            {
-                var id = Host.Value(item.Attribute(System.Xml.Linq.XName.Get("id", Host.AndroidNs))?.Value);
-                ((Menu)menu).Add(Host.Value(item.Attribute(System.Xml.Linq.XName.Get("title", Host.AndroidNs))?.Value)).ItemId = Host.IdOf(id.Substring(id.IndexOf('/') + 1));
-            }
+                ((Menu)menu).Add(Host.Value(item.Attribute(System.Xml.Linq.XName.Get("title", Host.AndroidNs))?.Value)).ItemId = Host.IdOf(item.Attribute(System.Xml.Linq.XName.Get("id", Host.AndroidNs)).Value);
         }
     }
 
