@@ -221,10 +221,11 @@ namespace Android.App
             {
                 if (v is CompoundButton c) s.AppendLine(name + ": [" + (c.Checked ? "x" : " ") + "] " + c.Text);
                 else if (v is TextView t) s.AppendLine(name + ": " + (t.Text == "" && t.Hint != null ? "(" + t.Hint + ")" : t.Text));
-                else if (v is Spinner sp) s.AppendLine(name + ": < " + sp.SelectedText + " > (" + sp.Adapter?.Count + ")");
+                else if (v is Spinner sp) s.AppendLine(name + ": < " + sp.ItemText(sp.SelectedItemPosition) + " > " + string.Join(" | ", Enumerable.Range(0, sp.Adapter?.Count ?? 0).Select(i => i + ") " + sp.ItemText(i))));
                 else if (v is ProgressBar) s.AppendLine(name + ": (working)");
                 else if (v is ListView || v.click != null) s.AppendLine(name + ":");
             }
+            else if (v is TextView t && t.Text != "") s.AppendLine(t.Text);
             if (v is ListView list)
                 for (int i = 0; i < list.rows.Count; i++)
                     if (list.rows[i].id == -1) Describe(list.rows[i].view, s);

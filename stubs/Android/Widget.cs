@@ -203,7 +203,7 @@ namespace Android.Widget
             SelectedItemPosition = position;
             OnItemSelected(position, adapter.GetItemId(position));
         }
-        internal string SelectedText => SelectedItemPosition < 0 ? "" : (adapter.GetView(SelectedItemPosition, null, this) as TextView)?.Text;
+        internal string ItemText(int position) => position < 0 ? "" : (adapter.GetView(position, null, this) as TextView)?.Text;
     }
 
     public enum ToastLength { Short = 0, Long = 1 }
