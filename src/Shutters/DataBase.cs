@@ -134,8 +134,8 @@ namespace Shutters
         public static async Task<string> GetJsonStringFromUrl(string url)
         {
             string s;
-            HttpClient client = new HttpClient();
-            s = await client.GetStringAsync(url);
+            using (HttpClient client = new HttpClient())
+                s = await client.GetStringAsync(url);
             return s;
         }
 
@@ -166,8 +166,8 @@ namespace Shutters
         public static async Task<float> GetRateFromUrl(string url)
         {
             string s;
-            HttpClient client = new HttpClient();
-            s = await client.GetStringAsync(url);
+            using (HttpClient client = new HttpClient())
+                s = await client.GetStringAsync(url);
 
             float rate = 0;
             var doc = new HtmlDocument();

@@ -216,9 +216,9 @@ namespace Shutters
         bool LoadLoginPassword(out string login, out string password)
         {
             login = prefs.GetString("login", null);
-            password = prefs.GetString("password", null);
+            password = "";
 
-            if (login != null && password != null)
+            if (login != null)
             {
                 return true;
             }
@@ -245,7 +245,7 @@ namespace Shutters
         {
             var prefEditor = prefs.Edit();
             prefEditor.PutString("login", login);
-            prefEditor.PutString("password", password);
+            prefEditor.Remove("password");          // the password is not kept: it is typed at each login
             prefEditor.Apply();
         }
     }

@@ -440,7 +440,7 @@ namespace Shutters
             }
             catch (Exception)
             {
-                
+                Toast.MakeText(this, GetString(Resource.String.order_send_error), ToastLength.Long).Show();
             }
         }
     }

@@ -99,10 +99,11 @@ namespace Shutters
 
             ISharedPreferencesEditor editor = prefs.Edit();
             if (res)
+            {
                 editor.PutString("dealerExtraPercent",res1.ToString(Persistance.ci));
-
+                dealerExtra = res1;
+            }
             editor.Apply();
-            dealerExtra = res1;
         }
 
         public static void GetDealerPriceStatus(Activity activity)
@@ -164,7 +165,6 @@ namespace Shutters
                     case "USD":
                         activity.FindViewById<RadioButton>(Resource.Id.USD_RB).Checked = true;
                         currency = activity.GetString(Resource.String.CurrencyDollar);
-                        currency = val;
                         break;
 
                     case "UAH":
@@ -207,14 +207,14 @@ namespace Shutters
         {
             ISharedPreferencesEditor editor = prefs.Edit();
             editor.PutString("login", login);
-            editor.PutString("password", password);
+            editor.Remove("password");              // the password is not kept: it is typed at each login
             editor.Apply();
         }
         public static bool LoadLoginPassword(out string login, out string password)
         {
             login = prefs.GetString("login", null);
-            password = prefs.GetString("password", null);
-            if (login != null && password != null)
+            password = "";
+            if (login != null)
                 return true;
             return false;
         }

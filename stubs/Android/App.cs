@@ -105,6 +105,7 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutFloat(string key, float value);
+        ISharedPreferencesEditor Remove(string key);
         void Apply();
     }
 }
@@ -201,11 +202,12 @@ namespace Android.Preferences
             public Android.Content.ISharedPreferencesEditor Edit() { return new Prefs(); }
             public Android.Content.ISharedPreferencesEditor PutString(string key, string value) { edits[key] = value; return this; }
             public Android.Content.ISharedPreferencesEditor PutFloat(string key, float value) { edits[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); return this; }
+            public Android.Content.ISharedPreferencesEditor Remove(string key) { edits[key] = null; return this; }
             public void Apply()
             {
                 var values = Load();
                 foreach (var pair in edits) values[pair.Key] = pair.Value;
-                File.WriteAllLines(FilePath, values.Select(p => p.Key + "\t" + p.Value));
+                File.WriteAllLines(FilePath, values.Where(p => p.Value != null).Select(p => p.Key + "\t" + p.Value));
             }
         }
     }

@@ -46,6 +46,16 @@ namespace Shutters.Tests
         }
 
         [Fact]
+        public void LoginIsKeptWithoutItsPassword()
+        {
+            EnterAsDealer();
+            SideDrawer.SaveLoginPassword("123", "4321");
+            Assert.Null(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Host.Current).GetString("password", null));
+            Host.Launch(typeof(MainActivity));
+            Assert.Equal(("123", ""), (Text(Resource.Id.loginEdit), Text(Resource.Id.passwordEdit)));
+        }
+
+        [Fact]
         public void CartListsItemsAndTotals()
         {
             EnterAsDealer();
