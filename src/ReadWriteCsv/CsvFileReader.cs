@@ -21,7 +21,9 @@ namespace ReadWriteCsv
         /// <returns></returns>
         public bool ReadRow(CsvRow row)
         {
-            row.LineText = ReadLine();
+            do
+                row.LineText = ReadLine();
+            while (row.LineText == "");             // an empty line is skipped, not taken for the end
             if (string.IsNullOrEmpty(row.LineText))
                 return false;
 

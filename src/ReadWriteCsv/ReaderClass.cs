@@ -2,12 +2,13 @@ using Firebase.Xamarin.Database;
 using Firebase.Xamarin.Database.Query;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace ReadWriteCsv
 {
     public class ReaderClass
     {
-        public static async void DataBaseSave(object input)
+        public static async Task DataBaseSave(object input)
         {
             FirebaseClient firebase = new FirebaseClient(Android.App.Application.Context.GetString(Shutters.Resource.String.priceListDatabaseUrl));
 
@@ -29,7 +30,7 @@ namespace ReadWriteCsv
             return s;
         }
 
-        public static void ReadTest(Android.App.Activity activity, string filename)
+        public static Task ReadTest(Android.App.Activity activity, string filename)
         {
             var elems = new List<Shutters.Element>();
             using (Stream stream = GenerateStreamFromString(ReadFile(activity, filename)))
@@ -40,7 +41,8 @@ namespace ReadWriteCsv
                 {
                     var elem = new Shutters.Element();
                     elem.id = row[0];
-                    elem.name = row[1];
+                    if (row.Count > 1)
+                        elem.name = row[1];
                     if (row.Count > 2)
                     {
                         elem.price= float.Parse(row[2], Shutters.Persistance.ci);
@@ -48,7 +50,7 @@ namespace ReadWriteCsv
                     elems.Add(elem);
                 }
             }
-            DataBaseSave(elems);
+            return DataBaseSave(elems);
         }
 
         public static Stream GenerateStreamFromString(string s)

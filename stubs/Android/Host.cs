@@ -262,7 +262,7 @@ namespace Android.App
                     {
                         if (queue.Count == 0)
                         {
-                            if (pending == 0) return until == null;
+                            if (pending == 0 && until == null) return true;
                             var left = end - DateTime.UtcNow;
                             if (left <= TimeSpan.Zero || !Monitor.Wait(queue, left)) return false;
                             continue;

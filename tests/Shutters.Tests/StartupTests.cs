@@ -79,11 +79,16 @@ namespace Shutters.Tests
         {
             StartServer();
             Host.Launch(typeof(MainActivity));
-            ReaderClass.ReadTest(Host.Current, "prices.csv");
-            Host.Pump();
+            var upload = ReaderClass.ReadTest(Host.Current, "prices.csv");
+            Host.Pump(() => upload.IsCompleted);
             var list = JsonConvert.DeserializeObject<List<Element>>(new HttpClient().GetStringAsync(Url + "priceList/.json").Result);
-            Assert.Equal(new[] { "A1|Plain|10.5", "B2|Box, white|3", "C3|Tube|0.25" },
+            Assert.Equal(new[] { "A1|Plain|10.5", "B2|Box, white|3", "C3|Tube|0.25", "D4||0" },
                 list.ConvertAll(e => e.id + "|" + e.name + "|" + e.price.ToString(Persistance.ci)));
+
+            StopServer();
+            upload = ReaderClass.ReadTest(Host.Current, "prices.csv");
+            Host.Pump(() => upload.IsCompleted);
+            Assert.IsType<HttpRequestException>(upload.Exception?.InnerException);
         }
     }
 }
