@@ -17,7 +17,7 @@ using System.Runtime.CompilerServices;
 namespace Shutters
 {
     public delegate void ActionBarDrawerChangedEventHandler(object s, ActionBarDrawerEventArgs e);
-    public enum UserType { NotLoggedIn, StandardUser, Customer = NotLoggedIn, User = NotLoggedIn }
+    public enum UserType { NotLoggedIn, StandardUser }
 
     public class ClickableSpinner : Android.Widget.Spinner
     {

@@ -161,7 +161,7 @@ namespace Shutters
 
             // For customers the dealer and margin rows are hidden as whole layouts. This runs
             // after the per-view visibility above, so it wins regardless of showDealerPriceGlobal.
-            if(Persistance.userType == UserType.Customer)
+            if(Persistance.userType == UserType.NotLoggedIn)
             {
                 footer.FindViewById<LinearLayout>(Resource.Id.footerDealerPriceLayout).Visibility = ViewStates.Gone;
                 footer.FindViewById<LinearLayout>(Resource.Id.footerMarginLayout).Visibility = ViewStates.Gone;
@@ -334,7 +334,7 @@ namespace Shutters
 
                 // Customers get a fixed subject. Dealers get a subject ending in their stored
                 // login, with "DefaultLogin" used when no login is saved.
-                if(Persistance.userType == UserType.Customer)
+                if(Persistance.userType == UserType.NotLoggedIn)
                 {
                     mailTitle = Resources.GetString(Resource.String.order_email_customer);
                 }
@@ -409,7 +409,7 @@ namespace Shutters
                     // Customers see recommended prices and dealers see dealer prices, both with
                     // the dollar sign appended whatever SideDrawer.currency holds. The true
                     // argument asks the converter for the mail-format string.
-                    if (Persistance.userType == UserType.Customer)
+                    if (Persistance.userType == UserType.NotLoggedIn)
                         mailMessage += Resources.GetString(Resource.String.price) + ": " + 
                                        SideDrawer.RecomendedPriceConvert(p.Price, true) + " " + 
                                        "$\n";
@@ -420,7 +420,7 @@ namespace Shutters
                     mailMessage += "\n";
                 }
 
-                if(Persistance.userType == UserType.Customer)
+                if(Persistance.userType == UserType.NotLoggedIn)
                     mailMessage += "\n" + 
                                     Resources.GetString(Resource.String.totalPrice) + ": " + 
                                     SideDrawer.RecomendedPriceConvert(totalPrice, true) + " " + 

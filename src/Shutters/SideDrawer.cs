@@ -120,7 +120,7 @@ namespace Shutters
             CheckBox DealerPriceCB = activity.FindViewById<CheckBox>(Resource.Id.DealerPriceCB);
             DealerPriceCB.Checked = showDealerPrice;
 
-            if (Persistance.userType == UserType.User)
+            if (Persistance.userType == UserType.NotLoggedIn)
             {
                 activity.FindViewById<CheckBox>(Resource.Id.DealerPriceCB).Visibility = ViewStates.Gone;
                 activity.FindViewById<LinearLayout>(Resource.Id.LL2).Visibility = ViewStates.Gone;
