@@ -387,7 +387,7 @@ namespace Shutters
             {
                 this.elements.AddRange(DataBase.priceBase.always.colors.Find(x => x.title == this.color.id).elements);
             }
-            if (this.controlType.id != "automatic" && this.lockingType != null)
+            if (this.controlType.id != Persistance.autoControlTypeID && this.lockingType != null)
             {
                 if (lockingType.elements != null)
                 {
@@ -411,7 +411,7 @@ namespace Shutters
                 // Only the first corner entry in the catalogue is ever used.
                 this.elements.AddRange(DataBase.priceBase.corners[0].colors.Find(x => x.title == this.color.id).elements);
             }
-            if (this.controlType.id == "automatic")
+            if (this.controlType.id == Persistance.autoControlTypeID)
             {
                 this.elements.AddRange(this.engine.elements);
                 if (engine != null && !engine.hasReciever)
@@ -944,7 +944,7 @@ namespace Shutters
             // covers starting from their first tube, until an engine matches. It throws only after
             // the last tube of the last cover has been tried. MatchingTubes holds references from
             // cover.tubes, so IndexOf works only while this.tube comes from this.cover.
-            if (this.controlType.id == "automatic")
+            if (this.controlType.id == Persistance.autoControlTypeID)
             {
                 do
                 {
@@ -1014,7 +1014,7 @@ namespace Shutters
             {
                 this.shutterDetails.Add("подвид упр.: отсутствует");
             }
-            if (this.controlType.id != "automatic" && this.lockingType != null)
+            if (this.controlType.id != Persistance.autoControlTypeID && this.lockingType != null)
             {
                 this.shutterDetails.Add("запирание: " + this.lockingType.title);
             }
@@ -1105,7 +1105,7 @@ namespace Shutters
         void SetHangers(string hanger, ControlType control, LockingType locking)
         {
             this.hanger = DataBase.priceBase.hangers.Find(x => x.title == hanger);
-            if (control.id != "automatic")
+            if (control.id != Persistance.autoControlTypeID)
             {
                 if (locking != null)
                 {

@@ -374,10 +374,10 @@ namespace Shutters
 
                     // Locking type is reported only for non-automatic control. The automatic
                     // branch below lists hanger, remote, engine and receiver details instead.
-                    if (p.controlType.id != "automatic")
+                    if (p.controlType.id != Persistance.autoControlTypeID)
                         mailMessage += Resources.GetString(Resource.String.lockingType) + ": " + p.lockingType.title + "\n";
 
-                    if (p.controlType.id == "automatic")
+                    if (p.controlType.id == Persistance.autoControlTypeID)
                     {
                         mailMessage += Resources.GetString(Resource.String.hanger) + ": " + p.hanger.nameRu + "\n";
                         mailMessage += Resources.GetString(Resource.String.remoteControlName) + ": " + p.autoRemoteControl.title + "\n";
