@@ -325,7 +325,7 @@ namespace Shutters
             {
                 // Dimensions are in mm, so dividing by 10⁶ gives m². For example, 2100 × 1600
                 // gives 3.36.
-                return (float)Math.Round(((float)this.WidthTotal * (float)this.HeigthTotal / 1000000.0f), 2);
+                return (float)Math.Round((float)this.WidthTotal * this.HeigthTotal / 1000000.0f, 2);
             }
         }
 
@@ -467,7 +467,7 @@ namespace Shutters
             MathSolver.parameters.Add("area", this.Area.ToString(Persistance.ci));
             // Lamella count is the height less the bottom plank, divided by the lamella height,
             // rounded. For example, (1500 − 50) / 39 ≈ 37.2, which gives 37.
-            int plankCount = (int)Math.Round(((((float)this.HeigthTotal - (float)DataBase.priceBase.bottomPlankHeight) / (float)this.TableProfile.profileLamellaHeight)));
+            int plankCount = (int)Math.Round((this.HeigthTotal - DataBase.priceBase.bottomPlankHeight) / this.TableProfile.profileLamellaHeight);
             this.shutterDetails.Add("ламелей: " + plankCount.ToString() + " шт");
             MathSolver.parameters.Add("lamellaCount", plankCount.ToString());
             foreach (UnitElement element in this.elements)
@@ -650,8 +650,7 @@ namespace Shutters
         void CheckControlTypeAndSubType(ref ControlType control, ref ControlParameter parameter)
         {
             string controlName = control.title;
-            var matchedControlDummy = this.MatchingControlTypes; 
-            control = matchedControlDummy.Find(x => x.title == controlName);
+            control = this.MatchingControlTypes.Find(x => x.title == controlName);
             if (control == null)
             {
                 control = this.MatchingControlTypes[0];
@@ -732,7 +731,7 @@ namespace Shutters
                 addHeight = cover.coverHeight;
                 addWidth = addWidthProf;
             }
-            if ((((float)this.width + (float)addWidth) * ((float)this.height + (float)addHeight) / 1000000.0f) > maxArea)
+            if (((float)this.width + addWidth) * ((float)this.height + addHeight) / 1000000.0f > maxArea)
             {
                 this.lastProblem = "превышена допустимая площадь";
                 return false;
@@ -988,8 +987,7 @@ namespace Shutters
             }
             this.work = workValue;
             // The quantity multiplies both parts and labour. For example, (250 + 40) * 3 = 870.
-            double priceValue = (valuePrice + workValue) * amount;
-            this.Price = priceValue;
+            this.Price = (valuePrice + workValue) * amount;
 
             this.shutterDetails.Add("работа: " + workValue.ToString(Persistance.ci) + " $");
             this.shutterDetails.Add("указанная ширина: " + this.width.ToString() + " мм");
@@ -1113,15 +1111,13 @@ namespace Shutters
                     {
                         if (locking.hanger != "")
                         {
-                            OneColor hangerFromLock = DataBase.priceBase.hangers.Find(x => x.title == locking.hanger);
-                            this.hanger = hangerFromLock;
+                            this.hanger = DataBase.priceBase.hangers.Find(x => x.title == locking.hanger);
                             return;
                         }
                     }
 
                 }
-                OneColor hangerToSet = DataBase.priceBase.hangers.Find(x => x.title == DataBase.priceBase.defaultHanger);
-                this.hanger = hangerToSet;
+                this.hanger = DataBase.priceBase.hangers.Find(x => x.title == DataBase.priceBase.defaultHanger);
             }
         }
     }
