@@ -16,8 +16,8 @@ namespace Shutters
     public class ContactsActivity : AppCompatActivity
     {
         DrawerLayout drawerLayout;
-        global::Android.Support.V7.App.ActionBarDrawerToggle drawerToggle;
-        global::Android.Widget.LinearLayout leftDrawer;
+        ActionBarDrawerToggle drawerToggle;
+        LinearLayout leftDrawer;
         
         LeftMenuHandler LeftMenu;
 

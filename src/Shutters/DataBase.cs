@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Preferences;
-using Firebase.Xamarin.Database;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
 
@@ -39,7 +38,6 @@ namespace Shutters
                     oldDate = priceBaseFromFB.LastUpdate;               //запоминаем дату текущего файла
             }
 
-            var firebase = new FirebaseClient(activity.GetString(Resource.String.databaseUrl));
             string dateJson = "";
             try
             {
@@ -133,10 +131,8 @@ namespace Shutters
         }
         public static async Task<string> GetJsonStringFromUrl(string url)
         {
-            string s;
             using (HttpClient client = new HttpClient())
-                s = await client.GetStringAsync(url);
-            return s;
+                return await client.GetStringAsync(url);
         }
 
         public static bool ParseDate(string date, out DateTime dateTime)
@@ -145,9 +141,7 @@ namespace Shutters
             date = date.TrimEnd('\"');
 
             string format = "dd.MM.yyyy HH:mm:ss";
-            bool ret = DateTime.TryParseExact(date, format, System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt);
-            dateTime = dt;
-            return ret;
+            return DateTime.TryParseExact(date, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime);
         }
 
         public static async Task<float> GetRate()
@@ -176,7 +170,7 @@ namespace Shutters
             float.TryParse(doc.DocumentNode.Descendants("div")
                 .FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "currency")
                 .Descendants("strong").FirstOrDefault().InnerText, System.Globalization.NumberStyles.Any,
-                new CultureInfo("en-US"), out rate);
+                Persistance.ci, out rate);
 
             return rate;
         }

@@ -74,7 +74,6 @@ namespace Shutters
             cartBtn.Click += delegate {
                 if(current != LeftDrawerButtons.cart)
                 {
-                    Intent orderListIntent = new Intent(activity, typeof(OrderListActivity));
                     activity.Finish();
                 }
                 

@@ -219,7 +219,6 @@ namespace Shutters
 
         private void ClearCart(Activity context)
         {
-            Dialog d = new Dialog(context);
             Android.Support.V7.App.AlertDialog.Builder alert = new Android.Support.V7.App.AlertDialog.Builder(context);
             alert.SetTitle(context.GetString(Resource.String.clear_cart));
             alert.SetMessage(context.GetString(Resource.String.clear_cart_message));
