@@ -38,10 +38,10 @@ namespace Shutters
                     if (el.amountFloat > 0 && el.NeedCut)
                         elements.Add(el);
                 }
-                UnitElement el1 = new UnitElement();        //добавляем работы
-                el1.description = "РАБОТА";
-                el1.sumPrice = shutter.work;
-                elements.Add(el1);
+                UnitElement workElement = new UnitElement();        //добавляем работы
+                workElement.description = "РАБОТА";
+                workElement.sumPrice = shutter.work;
+                elements.Add(workElement);
 
                 foreach (var el in lst)
                 {
@@ -49,10 +49,10 @@ namespace Shutters
                         elements.Add(el);
                 }
 
-                UnitElement el2 = new UnitElement();        //добавляем итог
-                el2.description = "ИТОГО";
-                el2.sumPrice = shutter.Price;
-                elements.Add(el2);
+                UnitElement totalElement = new UnitElement();        //добавляем итог
+                totalElement.description = "ИТОГО";
+                totalElement.sumPrice = shutter.Price;
+                elements.Add(totalElement);
 
                 header = LayoutInflater.Inflate(Resource.Layout.Item_element_list_header, null);
                 elementsListView.AddHeaderView(header);

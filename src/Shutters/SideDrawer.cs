@@ -80,8 +80,7 @@ namespace Shutters
             if (val == null)
                 val = DataBase.priceBase.defaultDealerExtra.ToString(Persistance.ci);
 
-            NumberStyles styles = NumberStyles.Float;
-            float.TryParse(val, styles, Persistance.ci, out dealerExtra);
+            float.TryParse(val, NumberStyles.Float, Persistance.ci, out dealerExtra);
 
             EditText dealerExtraPercentET = activity.FindViewById<EditText>(Resource.Id.DealerExtraPercentET);
             dealerExtraPercentET.Text = val;
@@ -93,15 +92,14 @@ namespace Shutters
 
             EditText dealerExtraPercentET = activity.FindViewById<EditText>(Resource.Id.DealerExtraPercentET);
 
-            NumberStyles styles = NumberStyles.Float;
-            bool res = float.TryParse(dealerExtraPercentET.Text, styles, Persistance.ci, out float res1);
+            bool parsed = float.TryParse(dealerExtraPercentET.Text, NumberStyles.Float, Persistance.ci, out float percent);
             
 
             ISharedPreferencesEditor editor = prefs.Edit();
-            if (res)
+            if (parsed)
             {
-                editor.PutString("dealerExtraPercent",res1.ToString(Persistance.ci));
-                dealerExtra = res1;
+                editor.PutString("dealerExtraPercent",percent.ToString(Persistance.ci));
+                dealerExtra = percent;
             }
             editor.Apply();
         }
@@ -114,7 +112,7 @@ namespace Shutters
             if(val == null)
                 val = "true";
 
-            bool showDealerPrice = val == "true" ? true : false;
+            bool showDealerPrice = val == "true";
             showDealerPriceGlobal = showDealerPrice;
 
             CheckBox DealerPriceCB = activity.FindViewById<CheckBox>(Resource.Id.DealerPriceCB);
@@ -129,22 +127,22 @@ namespace Shutters
         }
         public static void SetDealerPriceStatus(Activity activity)
         {
-            string savePositionStatus = "";
+            string dealerPriceStatus = "";
             prefs = PreferenceManager.GetDefaultSharedPreferences(activity);
 
             bool showDealerPrice;
             if (activity.FindViewById<CheckBox>(Resource.Id.DealerPriceCB).Checked)
             {
-                savePositionStatus = "true";
+                dealerPriceStatus = "true";
                 showDealerPrice = true;
             }
             else
             {
-                savePositionStatus = "false";
+                dealerPriceStatus = "false";
                 showDealerPrice = false;
             }
             ISharedPreferencesEditor editor = prefs.Edit();
-            editor.PutString("showDealerPrice", savePositionStatus);
+            editor.PutString("showDealerPrice", dealerPriceStatus);
             editor.Apply();
             showDealerPriceGlobal = showDealerPrice;
         }
