@@ -11,18 +11,18 @@ namespace Shutters
 {
     public static class SideDrawer
     {
-        public delegate void Todo();
+        public delegate void Refresh();
 
         static ISharedPreferences prefs;
 
         public static float dealerExtra = 0;
-        static Todo todo;
+        static Refresh refresh;
         static Activity activity;
         public static bool showDealerPriceGlobal;
         public static string currency;
 
 
-        public static void Init(Activity activity, Todo todo)
+        public static void Init(Activity activity, Refresh refresh)
         {
             activity.FindViewById<TextView>(Resource.Id.RecommendedPrice).Text = activity.GetString(Resource.String.PriceDescription) + " " + DataBase.priceBase.defaultDealerExtra.ToString() + "%";
             GetExchangeRate(activity);
@@ -30,7 +30,7 @@ namespace Shutters
             GetDealerPriceStatus(activity);
             GetDealerExtraPercent(activity);
             SetHandlers(activity);
-            SideDrawer.todo = todo;
+            SideDrawer.refresh = refresh;
             SideDrawer.activity = activity;
         }
 
@@ -41,21 +41,21 @@ namespace Shutters
             CurrencyGroup.CheckedChange += (sender, e) =>
             {
                 SetCurrentCurrency(activity);
-                todo();
+                refresh();
 
             };
             CheckBox DealerPriceCB = activity.FindViewById<CheckBox>(Resource.Id.DealerPriceCB);
             DealerPriceCB.CheckedChange += (sender, e) =>
             {
                 SetDealerPriceStatus(activity);
-                todo();
+                refresh();
             };
 
             EditText dealerExtraPercentET = activity.FindViewById<EditText>(Resource.Id.DealerExtraPercentET);
             dealerExtraPercentET.TextChanged += (sender, e) =>
             {
                 SetDealerExtraPercent(activity);
-                todo();
+                refresh();
             };
 
             dealerExtraPercentET.EditorAction += (sender, e) =>
