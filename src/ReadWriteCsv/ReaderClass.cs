@@ -22,12 +22,10 @@ namespace ReadWriteCsv
 
         public static string ReadFile(Android.App.Activity activity, string filename)
         {
-            string s;
             using (StreamReader reader = new StreamReader(activity.Assets.Open(filename)))
             {
-                s = reader.ReadToEnd();
+                return reader.ReadToEnd();
             }
-            return s;
         }
 
         public static Task ReadTest(Android.App.Activity activity, string filename)
