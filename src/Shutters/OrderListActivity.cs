@@ -18,7 +18,7 @@ namespace Shutters
     public class OrderListActivity : AppCompatActivity
     {
         ListView         orderListView;
-        DrawerLayout     drawerLayout1;
+        DrawerLayout     drawerLayout;
         MyActionBarDrawerToggle mDrawerToggle;
         View             footer;
         Button           sendButton;
@@ -45,7 +45,7 @@ namespace Shutters
 
             // Drawers are closed on return so the cart comes back with its content visible even if
             // a drawer was left open.
-            drawerLayout1.CloseDrawers();
+            drawerLayout.CloseDrawers();
         }
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -53,7 +53,7 @@ namespace Shutters
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.OrderList);
 
-            drawerLayout1 = FindViewById<DrawerLayout>(Resource.Id.Drawer1);
+            drawerLayout = FindViewById<DrawerLayout>(Resource.Id.Drawer1);
             orderListView = FindViewById<ListView>(Resource.Id.paramsListView);
             rightDrawer   = FindViewById<LinearLayout>(Resource.Id.RightDrawer);
             leftDrawer    = FindViewById<LinearLayout>(Resource.Id.LeftDrawer);
@@ -65,9 +65,9 @@ namespace Shutters
             SupportActionBar.SetDisplayShowHomeEnabled(true);
             SupportActionBar.SetHomeButtonEnabled(true);
 
-            mDrawerToggle = new MyActionBarDrawerToggle(this, drawerLayout1, toolbar, Resource.String.open_left_drawer, Resource.String.close_left_drawer);
+            mDrawerToggle = new MyActionBarDrawerToggle(this, drawerLayout, toolbar, Resource.String.open_left_drawer, Resource.String.close_left_drawer);
 
-            drawerLayout1.AddDrawerListener(mDrawerToggle);
+            drawerLayout.AddDrawerListener(mDrawerToggle);
             mDrawerToggle.SyncState();
 
             toolbar.NavigationClick += (object sender, Android.Support.V7.Widget.Toolbar.NavigationClickEventArgs e) =>
@@ -75,15 +75,15 @@ namespace Shutters
                 // The toggle's content description says whether the icon currently means open or
                 // close, and the click acts on that state.
                 if (e.View.ContentDescription == Resources.GetString(Resource.String.close_left_drawer))
-                    drawerLayout1.CloseDrawers();
+                    drawerLayout.CloseDrawers();
 
                 if (e.View.ContentDescription == Resources.GetString(Resource.String.open_left_drawer))
-                    drawerLayout1.OpenDrawer(leftDrawer);                       
+                    drawerLayout.OpenDrawer(leftDrawer);                       
             };
 
             LeftMenu = new LeftMenuHandler(this, LeftMenuHandler.LeftDrawerButtons.cart);
             // Any drawer movement hides the soft keyboard so it does not cover the drawer.
-            drawerLayout1.DrawerStateChanged += (Object e, DrawerLayout.DrawerStateChangedEventArgs s) => { HideKeyboard(); };
+            drawerLayout.DrawerStateChanged += (Object e, DrawerLayout.DrawerStateChangedEventArgs s) => { HideKeyboard(); };
         
             // This creates a fresh cart on every OnCreate, so a recreated activity starts with an
             // empty order. ClearCart assigns a new list here as well, so anything holding the old
@@ -191,18 +191,18 @@ namespace Shutters
             {
                 case Resource.Id.authorsButton:
                     {       
-                        drawerLayout1.CloseDrawer(leftDrawer);
+                        drawerLayout.CloseDrawer(leftDrawer);
 
                         // The button toggles the right drawer: it opens it when closed and closes
                         // it when open. The left drawer is always closed first so both are never
                         // open at once.
-                        if (!drawerLayout1.IsDrawerOpen(rightDrawer))
+                        if (!drawerLayout.IsDrawerOpen(rightDrawer))
                         {
-                            drawerLayout1.OpenDrawer(rightDrawer);
+                            drawerLayout.OpenDrawer(rightDrawer);
                             break;
                         }
 
-                        drawerLayout1.CloseDrawer(rightDrawer);
+                        drawerLayout.CloseDrawer(rightDrawer);
                     }
                     break;
 
@@ -238,9 +238,9 @@ namespace Shutters
         {
             // Back first closes any open drawer and only leaves the activity when neither side is
             // open.
-            if (drawerLayout1.IsDrawerOpen((int)GravityFlags.Start) || drawerLayout1.IsDrawerOpen((int)GravityFlags.End))
+            if (drawerLayout.IsDrawerOpen((int)GravityFlags.Start) || drawerLayout.IsDrawerOpen((int)GravityFlags.End))
             {
-                drawerLayout1.CloseDrawers();
+                drawerLayout.CloseDrawers();
                 return;
             }
 
@@ -354,15 +354,11 @@ namespace Shutters
                     mailMessage += Resources.GetString(Resource.String.amount) + ": " + p.amount.ToString() + " " + Resources.GetString(Resource.String.pcs) + "\n";
                     mailMessage += Resources.GetString(Resource.String.width) + ": " + p.width.ToString() + " " + Resources.GetString(Resource.String.mm) + "\n";
                     mailMessage += Resources.GetString(Resource.String.height) + ": " + p.height.ToString() + " " + Resources.GetString(Resource.String.mm) + "\n";
-                    string tmp = p.outsideOfApperture ? Resources.GetString(Resource.String.optional)
-                                                      : Resources.GetString(Resource.String.nonoptional);
-                    mailMessage += Resources.GetString(Resource.String.outsideApperture) + ": " + tmp + "\n";
+                    mailMessage += Resources.GetString(Resource.String.outsideApperture) + ": " + (p.outsideOfApperture ? Resources.GetString(Resource.String.optional) : Resources.GetString(Resource.String.nonoptional)) + "\n";
                     mailMessage += Resources.GetString(Resource.String.width) + " " + Resources.GetString(Resource.String.fullsize) + ": " + p.WidthTotal.ToString() + " " + Resources.GetString(Resource.String.mm) + "\n";
                     mailMessage += Resources.GetString(Resource.String.height) + " " + Resources.GetString(Resource.String.fullsize) + ": " + p.HeigthTotal.ToString() + " " + Resources.GetString(Resource.String.mm) + "\n";
                     mailMessage += Resources.GetString(Resource.String.color) + ": " + p.color.title + "\n";
-                    tmp = p.corner ? Resources.GetString(Resource.String.YES)
-                                   : Resources.GetString(Resource.String.NO);
-                    mailMessage += Resources.GetString(Resource.String.cornerName) + ": " + tmp + "\n";
+                    mailMessage += Resources.GetString(Resource.String.cornerName) + ": " + (p.corner ? Resources.GetString(Resource.String.YES) : Resources.GetString(Resource.String.NO)) + "\n";
                     mailMessage += Resources.GetString(Resource.String.profile) + ": " + p.profile.title + "\n";
                     mailMessage += Resources.GetString(Resource.String.tube) + ": " + p.tube.title + "\n";
                     mailMessage += Resources.GetString(Resource.String.coverage) + ": " + p.cover.title + "\n";
@@ -473,9 +469,7 @@ namespace Shutters
             view.FindViewById<TextView>(Resource.Id.paramWidthNumber      ).Text = (item as Shutter).width.ToString();
             view.FindViewById<TextView>(Resource.Id.paramHeightNumber     ).Text = (item as Shutter).height.ToString();
 
-            string tmp = (item as Shutter).outsideOfApperture ? context.GetString(Resource.String.optional) : context.GetString(Resource.String.nonoptional);
-
-            view.FindViewById<TextView>(Resource.Id.paramOutsideApertureName).Text = tmp;
+            view.FindViewById<TextView>(Resource.Id.paramOutsideApertureName).Text = (item as Shutter).outsideOfApperture ? context.GetString(Resource.String.optional) : context.GetString(Resource.String.nonoptional);
             view.FindViewById<TextView>(Resource.Id.paramControlName      ).Text = (item as Shutter).ControlFullName;
             view.FindViewById<TextView>(Resource.Id.amount                ).Text = (item as Shutter).amount.ToString();
             view.FindViewById<TextView>(Resource.Id.itemDeliverCurrency   ).Text = SideDrawer.currency;
