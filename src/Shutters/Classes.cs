@@ -221,9 +221,7 @@ namespace Shutters
                 List<TableProfile> matchingProfiles = new List<TableProfile>();
                 foreach (TableProfile profile in DataBase.priceBase.tableProfiles)
                 {
-                    bool MatchedCovers = MatchProfileCovers(profile);
-                    bool MatchedProfile = MatchWidthProfile(profile);
-                    if (MatchedCovers && MatchedProfile)
+                    if (MatchProfileCovers(profile) && MatchWidthProfile(profile))
                     {
                         matchingProfiles.Add(profile);
                     }

@@ -159,13 +159,13 @@ namespace Shutters
 
         public static async Task<float> GetRateFromUrl(string url)
         {
-            string s;
+            string html;
             using (HttpClient client = new HttpClient())
-                s = await client.GetStringAsync(url);
+                html = await client.GetStringAsync(url);
 
             float rate = 0;
             var doc = new HtmlDocument();
-            doc.LoadHtml(s);
+            doc.LoadHtml(html);
 
             float.TryParse(doc.DocumentNode.Descendants("div")
                 .FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "currency")

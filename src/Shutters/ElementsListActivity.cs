@@ -31,9 +31,7 @@ namespace Shutters
             if (shutter != null)
             {
                 elements = new List<UnitElement>();
-                List<UnitElement> lst = shutter.elements;
-
-                foreach (var el in lst)
+                foreach (var el in shutter.elements)
                 {
                     if (el.amountFloat > 0 && el.NeedCut)
                         elements.Add(el);
@@ -43,7 +41,7 @@ namespace Shutters
                 workElement.sumPrice = shutter.work;
                 elements.Add(workElement);
 
-                foreach (var el in lst)
+                foreach (var el in shutter.elements)
                 {
                     if (el.amountFloat > 0 && !el.NeedCut)
                         elements.Add(el);
