@@ -55,14 +55,14 @@ namespace Shutters
             lockLayout = FindViewById<LinearLayout>(Resource.Id.lockLayout);
             adminLayout = FindViewById<LinearLayout>(Resource.Id.adminLayout);
 
-            foreach (var e in new[] { widthEdit, heightEdit, amountEdit })
-                e.TextChanged += (s, a) => Rebuild();
-            foreach (var c in new[] { outsideCB, cornerCB, recieverCB, nhkCB, hookCB })
-                c.CheckedChange += (s, a) => Rebuild();
-            foreach (var sp in new Spinner[] { colorSpinner, controlSpinner, lockSpinner, hangerSpinner, remoteSpinner, autoTypeSpinner, profileSpinner, coverSpinner, tubeSpinner, paramSpinner })
-                sp.ItemSelected += (s, a) => Rebuild();
-            foreach (var sp in new[] { profileSpinner, coverSpinner, tubeSpinner, paramSpinner })
-                sp.refresh = Rebuild;      //до любой установки UserInput
+            foreach (var edit in new[] { widthEdit, heightEdit, amountEdit })
+                edit.TextChanged += (s, a) => Rebuild();
+            foreach (var check in new[] { outsideCB, cornerCB, recieverCB, nhkCB, hookCB })
+                check.CheckedChange += (s, a) => Rebuild();
+            foreach (var spinner in new Spinner[] { colorSpinner, controlSpinner, lockSpinner, hangerSpinner, remoteSpinner, autoTypeSpinner, profileSpinner, coverSpinner, tubeSpinner, paramSpinner })
+                spinner.ItemSelected += (s, a) => Rebuild();
+            foreach (var spinner in new[] { profileSpinner, coverSpinner, tubeSpinner, paramSpinner })
+                spinner.refresh = Rebuild;      //до любой установки UserInput
 
             bool editMode = Intent.GetBooleanExtra("EditMode", false);
             int position = Intent.GetIntExtra("Position", 0);
@@ -106,74 +106,74 @@ namespace Shutters
             Shutter result = null;
             try
             {
-                if (!int.TryParse(widthEdit.Text, out int w) || !int.TryParse(heightEdit.Text, out int h) || w < 1 || h < 1)
+                if (!int.TryParse(widthEdit.Text, out int width) || !int.TryParse(heightEdit.Text, out int height) || width < 1 || height < 1)
                     throw new Exception(GetString(Resource.String.wrongSize));
-                int.TryParse(amountEdit.Text, out int a);
+                int.TryParse(amountEdit.Text, out int amount);
                 var hangers = DataBase.priceBase.hangers;
-                int hp = hangerSpinner.SelectedItemPosition;
-                var n = new Shutter(w, h, a, outsideCB.Checked, Sel(colorSpinner), cornerCB.Checked,
-                    Sel(profileSpinner), Sel(coverSpinner), Sel(tubeSpinner), Sel(controlSpinner), Sel(lockSpinner), Sel(paramSpinner),
-                    hp >= 0 && hp < hangers.Count ? hangers[hp].title : "",
-                    recieverCB.Checked, nhkCB.Checked, hookCB.Checked, Sel(remoteSpinner), Sel(autoTypeSpinner));
-                n.userSelectedProfile = profileSpinner.UserInput;
-                n.userSelectedCover = coverSpinner.UserInput;
-                n.userSelectedTube = tubeSpinner.UserInput;
-                n.userSelectedParameters = paramSpinner.UserInput;
-                Show(n);
-                string cur = " " + SideDrawer.currency;
-                dealerPriceText.Text = GetString(Resource.String.priceDealer) + ": " + SideDrawer.DealerPriceConvert(n.Price) + cur;
-                priceText.Text = GetString(Resource.String.price) + ": " + SideDrawer.RecomendedPriceConvert(n.Price) + cur;
-                result = n;
+                int hangerPosition = hangerSpinner.SelectedItemPosition;
+                var built = new Shutter(width, height, amount, outsideCB.Checked, Selected(colorSpinner), cornerCB.Checked,
+                    Selected(profileSpinner), Selected(coverSpinner), Selected(tubeSpinner), Selected(controlSpinner), Selected(lockSpinner), Selected(paramSpinner),
+                    hangerPosition >= 0 && hangerPosition < hangers.Count ? hangers[hangerPosition].title : "",
+                    recieverCB.Checked, nhkCB.Checked, hookCB.Checked, Selected(remoteSpinner), Selected(autoTypeSpinner));
+                built.userSelectedProfile = profileSpinner.UserInput;
+                built.userSelectedCover = coverSpinner.UserInput;
+                built.userSelectedTube = tubeSpinner.UserInput;
+                built.userSelectedParameters = paramSpinner.UserInput;
+                Show(built);
+                string currency = " " + SideDrawer.currency;
+                dealerPriceText.Text = GetString(Resource.String.priceDealer) + ": " + SideDrawer.DealerPriceConvert(built.Price) + currency;
+                priceText.Text = GetString(Resource.String.price) + ": " + SideDrawer.RecomendedPriceConvert(built.Price) + currency;
+                result = built;
             }
             catch (Exception ex)
             {
                 priceText.Text = ex.Message;
             }
             shutter = result;
-            var ok = result != null ? ViewStates.Visible : ViewStates.Gone;
-            addToCartButton.Visibility = ok;
-            dealerPriceText.Visibility = SideDrawer.showDealerPriceGlobal ? ok : ViewStates.Gone;
-            adminLayout.Visibility = Persistance.isAdmin ? ok : ViewStates.Gone;
+            var priced = result != null ? ViewStates.Visible : ViewStates.Gone;
+            addToCartButton.Visibility = priced;
+            dealerPriceText.Visibility = SideDrawer.showDealerPriceGlobal ? priced : ViewStates.Gone;
+            adminLayout.Visibility = Persistance.isAdmin ? priced : ViewStates.Gone;
             busy = false;
         }
 
         // показывает в списках значения, на которых остановилась ставня
-        void Show(Shutter s)
+        void Show(Shutter shown)
         {
-            var pb = DataBase.priceBase;
-            bool auto = s.controlType.id == Persistance.autoControlTypeID;
-            Fill(colorSpinner, pb.colors.ConvertAll(x => x.title), s.color.title);
-            Fill(profileSpinner, s.MatchingProfilesNames, s.profile.title);
-            Fill(coverSpinner, s.MatchingCoversNames, s.cover.title);
-            Fill(tubeSpinner, s.MatchingTubesNames, s.tube.title);
-            Fill(controlSpinner, s.MatchingControlNames, s.controlType.title);
-            Fill(paramSpinner, s.MatchingControlParametersNames, s.controlParameter?.title);
-            Fill(lockSpinner, s.MatchingLockNames, s.lockingType.title);
-            Fill(remoteSpinner, pb.autoRemoteControls.ConvertAll(x => x.title), s.autoRemoteControl.title);
-            Fill(autoTypeSpinner, pb.autoControlTypes.ConvertAll(x => x.title), s.autoControlType.title);
-            if (auto) Fill(hangerSpinner, pb.hangers.ConvertAll(x => x.nameRu), s.hanger.nameRu);   //без автоматики подвес задает ставня
+            var priceBase = DataBase.priceBase;
+            bool auto = shown.controlType.id == Persistance.autoControlTypeID;
+            Fill(colorSpinner, priceBase.colors.ConvertAll(x => x.title), shown.color.title);
+            Fill(profileSpinner, shown.MatchingProfilesNames, shown.profile.title);
+            Fill(coverSpinner, shown.MatchingCoversNames, shown.cover.title);
+            Fill(tubeSpinner, shown.MatchingTubesNames, shown.tube.title);
+            Fill(controlSpinner, shown.MatchingControlNames, shown.controlType.title);
+            Fill(paramSpinner, shown.MatchingControlParametersNames, shown.controlParameter?.title);
+            Fill(lockSpinner, shown.MatchingLockNames, shown.lockingType.title);
+            Fill(remoteSpinner, priceBase.autoRemoteControls.ConvertAll(x => x.title), shown.autoRemoteControl.title);
+            Fill(autoTypeSpinner, priceBase.autoControlTypes.ConvertAll(x => x.title), shown.autoControlType.title);
+            if (auto) Fill(hangerSpinner, priceBase.hangers.ConvertAll(x => x.nameRu), shown.hanger.nameRu);   //без автоматики подвес задает ставня
             autoLayout.Visibility = auto ? ViewStates.Visible : ViewStates.Gone;
             lockLayout.Visibility = auto ? ViewStates.Gone : ViewStates.Visible;
-            detailsText.Text = string.Join("\n", s.shutterDetails);
+            detailsText.Text = string.Join("\n", shown.shutterDetails);
         }
 
-        void Fill(Spinner sp, List<string> list, string value)
+        void Fill(Spinner spinner, List<string> list, string value)
         {
-            if (!lists.TryGetValue(sp, out var old) || !Persistance.StringListEqual(old, list))
+            if (!lists.TryGetValue(spinner, out var shownList) || !Persistance.StringListEqual(shownList, list))
             {
                 var adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, list);
                 adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
-                sp.Adapter = adapter;
-                lists[sp] = list;
+                spinner.Adapter = adapter;
+                lists[spinner] = list;
             }
-            if (list.Count > 0) sp.SetSelection(Math.Max(0, list.IndexOf(value)));
+            if (list.Count > 0) spinner.SetSelection(Math.Max(0, list.IndexOf(value)));
         }
 
         // выбранное название; "" для нетронутого ClickableSpinner (ставня подберет первое подходящее)
-        string Sel(Spinner sp)
+        string Selected(Spinner spinner)
         {
-            int p = sp.SelectedItemPosition;
-            return !lists.TryGetValue(sp, out var l) || (sp as ClickableSpinner)?.UserInput == false || p < 0 || p >= l.Count ? "" : l[p];
+            int position = spinner.SelectedItemPosition;
+            return !lists.TryGetValue(spinner, out var list) || (spinner as ClickableSpinner)?.UserInput == false || position < 0 || position >= list.Count ? "" : list[position];
         }
     }
 }

@@ -12,13 +12,13 @@ namespace Shutters
 
         public static double? Calculate(string formula)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
+            CultureInfo culture = CultureInfo.InvariantCulture;
             try
             {
                 // words become decimal literals: no Int32 overflow, no DataTable names
-                double d = Convert.ToDouble(new DataTable().Compute(Regex.Replace(formula, @"[\w.]+",
-                    m => "(" + double.Parse(parameters.TryGetValue(m.Value, out string v) ? v : m.Value, c).ToString("0.0#########", c) + ")"), ""), c);
-                return double.IsFinite(d) ? d : null;
+                double result = Convert.ToDouble(new DataTable().Compute(Regex.Replace(formula, @"[\w.]+",
+                    word => "(" + double.Parse(parameters.TryGetValue(word.Value, out string value) ? value : word.Value, culture).ToString("0.0#########", culture) + ")"), ""), culture);
+                return double.IsFinite(result) ? result : null;
             }
             catch
             {
@@ -28,13 +28,21 @@ namespace Shutters
 
         public static bool ConditionSolver(string condition)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
-            Match m = Regex.Match(condition, @"^\s*(\w+)\s*([=!<>]=|<|>)\s*(.*?)\s*$");
-            if (!m.Success || !parameters.TryGetValue(m.Groups[1].Value, out string l))
+            CultureInfo culture = CultureInfo.InvariantCulture;
+            Match match = Regex.Match(condition, @"^\s*(\w+)\s*([=!<>]=|<|>)\s*(.*?)\s*$");
+            if (!match.Success || !parameters.TryGetValue(match.Groups[1].Value, out string left))
                 return false;
-            string o = m.Groups[2].Value, r = m.Groups[3].Value.Trim('\'', '"');
-            bool n = double.TryParse(l, NumberStyles.Float, c, out double a) & double.TryParse(r, NumberStyles.Float, c, out double b);
-            return o switch { "==" => n ? a == b : l == r, "!=" => n ? a != b : l != r, "<" => n && a < b, "<=" => n && a <= b, ">" => n && a > b, _ => n && a >= b };
+            string comparison = match.Groups[2].Value, right = match.Groups[3].Value.Trim('\'', '"');
+            bool numbers = double.TryParse(left, NumberStyles.Float, culture, out double leftNumber) & double.TryParse(right, NumberStyles.Float, culture, out double rightNumber);
+            return comparison switch
+            {
+                "==" => numbers ? leftNumber == rightNumber : left == right,
+                "!=" => numbers ? leftNumber != rightNumber : left != right,
+                "<" => numbers && leftNumber < rightNumber,
+                "<=" => numbers && leftNumber <= rightNumber,
+                ">" => numbers && leftNumber > rightNumber,
+                _ => numbers && leftNumber >= rightNumber
+            };
         }
     }
 }

@@ -27,12 +27,12 @@ namespace Shutters
         {
             try
             {
-                JObject o = JObject.Parse(json);
-                PriceBaseClass p = o.ToObject<PriceBaseClass>();
-                if (p.colors == null || p.profiles == null || p.tableProfiles == null)
+                JObject root = JObject.Parse(json);
+                PriceBaseClass priceBase = root.ToObject<PriceBaseClass>();
+                if (priceBase.colors == null || priceBase.profiles == null || priceBase.tableProfiles == null)
                     return null;
-                DataBase.ParseDate((string)o.SelectToken("updateData.lastUpdateDate") ?? "", out p.LastUpdate);
-                return p;
+                DataBase.ParseDate((string)root.SelectToken("updateData.lastUpdateDate") ?? "", out priceBase.LastUpdate);
+                return priceBase;
             }
             catch
             {
