@@ -81,9 +81,9 @@ namespace Android.App
 
         class Attributes : Android.Util.IAttributeSet
         {
-            readonly XElement e;
-            public Attributes(XElement e) { this.e = e; }
-            public string GetAttributeValue(string namespaceURI, string name) { return e.Attribute(XName.Get(name, namespaceURI))?.Value; }
+            readonly XElement element;
+            public Attributes(XElement element) { this.element = element; }
+            public string GetAttributeValue(string namespaceURI, string name) { return element.Attribute(XName.Get(name, namespaceURI))?.Value; }
         }
 
         internal static void StartActivity(Intent intent)

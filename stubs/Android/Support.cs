@@ -31,8 +31,8 @@ namespace Android.Support.V4.Widget
         internal bool IsDrawer(View v) { return (GravityOf(v) & 7) != 0; }
         static int GravityOf(View v)
         {
-            var g = v.Attr("layout_gravity") ?? "";
-            return g.Contains("start") || g.Contains("left") ? 3 : g.Contains("end") || g.Contains("right") ? 5 : 0;
+            var gravity = v.Attr("layout_gravity") ?? "";
+            return gravity.Contains("start") || gravity.Contains("left") ? 3 : gravity.Contains("end") || gravity.Contains("right") ? 5 : 0;
         }
         internal View FindDrawer(int gravity) { return children.FirstOrDefault(c => GravityOf(c) == (gravity & 7)); }
 

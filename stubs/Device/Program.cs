@@ -29,17 +29,17 @@ namespace Device
 
         static void Command(string line)
         {
-            var w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-            int Id() => Host.IdOf(w[1]);
-            int N() => int.Parse(w[2]);
-            switch (w[0])
+            var words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            int Id() => Host.IdOf(words[1]);
+            int Number() => int.Parse(words[2]);
+            switch (words[0])
             {
                 case "tap": Host.Tap(Id()); break;
-                case "type": Host.TypeText(Id(), w.Length > 2 ? w[2] : ""); break;
+                case "type": Host.TypeText(Id(), words.Length > 2 ? words[2] : ""); break;
                 case "done": Host.Done(Id()); break;
-                case "pick": Host.Pick(Id(), N()); break;
-                case "row": Host.Row(Id(), N()); break;
-                case "hold": Host.Hold(Id(), N()); break;
+                case "pick": Host.Pick(Id(), Number()); break;
+                case "row": Host.Row(Id(), Number()); break;
+                case "hold": Host.Hold(Id(), Number()); break;
                 case "choose": Host.Choose(line.Substring(6).Trim()); break;
                 case "menu": Host.Menu(Id()); break;
                 case "nav": Host.Nav(); break;

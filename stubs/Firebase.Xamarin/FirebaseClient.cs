@@ -23,8 +23,8 @@ namespace Firebase.Xamarin.Database.Query
         public async Task PutAsync(object data)
         {
             using (var http = new HttpClient())
-            using (var r = await http.PutAsync(url, new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json")))
-                r.EnsureSuccessStatusCode();
+            using (var response = await http.PutAsync(url, new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json")))
+                response.EnsureSuccessStatusCode();
         }
     }
 
